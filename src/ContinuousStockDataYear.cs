@@ -76,11 +76,38 @@ public class ContinuousStockDataYear : MonoBehaviour
 
     private void SetIconAndTextForStockType()
     {
+        Sprite stockSprite = Resources.Load<Sprite>("Icons/" + stockType);
+        if (stockSprite != null)
+        {
+            iconInstance = new GameObject(stockType + "Icon");
+            iconInstance.transform.SetParent(transform);
+            SpriteRenderer spriteRenderer = iconInstance.AddComponent<SpriteRenderer>();
+            spriteRenderer.sprite = stockSprite;
+            spriteRenderer.sortingOrder = 10;
+            iconInstance.transform.localScale = new Vector3(200f, 200f, 1f);
+        }
+
+        Canvas canvas = FindObjectOfType<Canvas>();
+        if (canvas == null)
+        {
+            GameObject canvasObj = new GameObject("Canvas");
+            canvas = canvasObj.AddComponent<Canvas>();
+            canvas.renderMode = RenderMode.ScreenSpaceOverlay;
+            canvasObj.AddComponent<CanvasScaler>();
+            canvasObj.AddComponent<GraphicRaycaster>();
+        }
+
+        GameObject textObj = new GameObject(stockType + "PriceText");
+        textObj.transform.SetParent(canvas.transform);
+        stockPriceText = textObj.AddComponent<Text>();
+        stockPriceText.fontSize = 24;
+        stockPriceText.alignment = TextAnchor.MiddleLeft;
+        stockPriceText.color = Color.white;
+        stockPriceText.font = Resources.GetBuiltinResource<Font>("Arial.ttf");
     }
 
     private void UpdateIconPosition()
     {
-        // The icon is never assigned in this class, so nothing is placed while it stays null.
         if (iconInstance && lineRenderer.positionCount > 0)
         {
             Vector3 lastPosition = lineRenderer.GetPosition(lineRenderer.positionCount - 1);

@@ -41,6 +41,7 @@ public class StockDataOneYear : MonoBehaviour
     {
         Application.targetFrameRate = 60;
         InitializeSimulation();
+        SetIconAndTextForStockType();  // アイコンとテキストをセット
     }
 
     private void Update()
@@ -65,8 +66,6 @@ public class StockDataOneYear : MonoBehaviour
         dayCount = 0;  // 日数リセット
 
         SetNextPattern();  // 新しいパターンをセット
-        // Runs again on every yearly restart, so each restart adds another icon and label object.
-        SetIconAndTextForStockType();  // アイコンとテキストをセット
     }
 
     private void UpdateGraphData()

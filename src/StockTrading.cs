@@ -235,9 +235,8 @@ public class StockTrading : MonoBehaviour
         {
             playerMoneyDisplay.playerMoney += totalAmount;
             ownedShares = 0;
-            // Only purchasePrices is cleared here; holdingDurations keeps its entries while
-            // ownedShares becomes 0.
             purchasePrices.Clear();
+            holdingDurations.Clear();
             playerMoneyDisplay.UpdateMoneyDisplay();
         }
         else
@@ -281,8 +280,7 @@ public class StockTrading : MonoBehaviour
     }
 
     /// <summary>
-    /// Button overload using sharesToTrade; it appends to purchasePrices only, not to
-    /// holdingDurations.
+    /// Button overload using sharesToTrade.
     /// </summary>
     public void PurchaseStock() 
     {
@@ -296,6 +294,7 @@ public class StockTrading : MonoBehaviour
             for (int i = 0; i < sharesToTrade; i++)
             {
                 purchasePrices.Add(currentPrice);
+                holdingDurations.Add(0); // 初期の保持期間は0
             }
             playerMoneyDisplay.UpdateMoneyDisplay();
             Debug.Log($"{sharesToTrade}株の{targetStockType}を購入しました。");
@@ -330,6 +329,7 @@ public class StockTrading : MonoBehaviour
             ownedShares -= sharesToTrade;
             // Throws if purchasePrices holds fewer than sharesToTrade entries.
             purchasePrices.RemoveRange(0, sharesToTrade);
+            holdingDurations.RemoveRange(0, sharesToTrade);
             playerMoneyDisplay.UpdateMoneyDisplay();
             Debug.Log($"{sharesToTrade}株の{targetStockType}を売却しました。");
             if (moneyLossText != null)

@@ -267,6 +267,8 @@ public class JobTests : GameTest
         Assert.Equal(365, points.Length);
         Assert.All(points, p => Assert.InRange(p.y, 100f, 1500f));
         Assert.Equal(36.4f, points[^1].x, 3);
+        Assert.Equal(points[^1].y + 50f, Commands.Find("StockAIcon").transform.position.y);
+        Assert.Equal($"¥{points[^1].y:F2}", TextOf("StockAPriceText"));
     }
 
     [Fact]
@@ -278,6 +280,8 @@ public class JobTests : GameTest
         Run("wait 55");
         Assert.Contains("Year End: Final Stock Price for StockB", Log);
         Assert.InRange(Points("OneYearGraph").Length, 2, 729);
+        Assert.Single(Engine.Objects, o => o.name == "StockBIcon");
+        Assert.Single(Engine.Objects, o => o.name == "StockBPriceText");
     }
 
     [Fact]

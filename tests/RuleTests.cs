@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,6 +23,30 @@ public class RuleTests : GameTest
         Assert.NotEqual("", TextOf("MoneyLossText"));
         Run("wait 0.3");
         Assert.Equal("", TextOf("MoneyLossText"));
+    }
+
+    [Fact]
+    public void PriceAndDurationListsKeepOneEntryPerOwnedShare()
+    {
+        Load("Game");
+        Run("click GameManager Click", "wait 0.1", "click TradeA PurchaseStock");
+        AssertListsHold(100);
+        Run("click TradeA SellStock 50");
+        AssertListsHold(50);
+        Run("click TradeA PurchaseStock 50", "click TradeA SellStock");
+        AssertListsHold(0);
+        Run("click TradeA PurchaseStock 10", "click TradeA SellAllStocks");
+        AssertListsHold(0);
+    }
+
+    private static void AssertListsHold(int shares)
+    {
+        Run("click TradeA SavePortfolio");
+        Assert.Equal(shares, PlayerPrefs.GetInt("StockA"));
+        foreach (string list in new[] { "StockA_Prices", "StockA_Durations" })
+        {
+            Assert.Equal(shares, PlayerPrefs.GetString(list).Split(',', StringSplitOptions.RemoveEmptyEntries).Length);
+        }
     }
 
     [Fact]
