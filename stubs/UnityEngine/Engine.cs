@@ -232,17 +232,25 @@ namespace UnityEngine
     {
         public static void Log(object message)
         {
-            Console.WriteLine(message);
+            WriteLine("", message);
         }
 
         public static void LogWarning(object message)
         {
-            Console.WriteLine("Warning: " + message);
+            WriteLine("Warning: ", message);
         }
 
         public static void LogError(object message)
         {
-            Console.WriteLine("Error: " + message);
+            WriteLine("Error: ", message);
+        }
+
+        /// <summary>
+        /// One line a message: line breaks within it are folded into spaces.
+        /// </summary>
+        private static void WriteLine(string mark, object message)
+        {
+            Console.WriteLine(mark + string.Join(" ", $"{message}".Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)));
         }
     }
 
