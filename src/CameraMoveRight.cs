@@ -13,14 +13,13 @@ public class CameraMoveRight : MonoBehaviour
 
     private void Start()
     {
-        // The icon is looked up once here, so an icon created later than this Start is never
-        // picked up.
-        SetStockIcon(stockIndex);
         Invoke("StartMoving", delay);
     }
 
     private void StartMoving()
     {
+        // The icon is looked up after the delay, once the graphs' Start has created their icons.
+        SetStockIcon(stockIndex);
         isMoving = true;
     }
 

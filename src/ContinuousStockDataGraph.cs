@@ -34,10 +34,9 @@ public class ContinuousStockDataGraph : MonoBehaviour
     public float initialPrice = 500f;
 
     /// <summary>
-    /// Static, so every instance adds its own deltaTime each frame; with three graphs this clock
-    /// runs about three times real time, and updates come that much sooner.
+    /// Kept per instance, so each graph ticks once every updateInterval however many graphs play.
     /// </summary>
-    private static float sharedElapsedTime = 0f;
+    private float sharedElapsedTime = 0f;
     private float lastClose;
 
     private GameObject iconInstance;
@@ -97,10 +96,9 @@ public class ContinuousStockDataGraph : MonoBehaviour
         // pending transition resolves on the next tick.
         if (isTransitionPending && sharedElapsedTime >= transitionDelay)
         {
-            // This value is overwritten straight away by SetNextPattern, which picks a random
-            // pattern.
-            patternOption = lastClose >= upperLimit ? 2 : 1;
+            // The bounce direction is set after SetNextPattern, whose random pick it replaces.
             SetNextPattern();
+            patternOption = lastClose >= upperLimit ? 2 : 1;
             isTransitionPending = false;
         }
         else

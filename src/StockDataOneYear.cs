@@ -18,10 +18,9 @@ public class StockDataOneYear : MonoBehaviour
     public float initialPrice = 500f;
 
     /// <summary>
-    /// Static and separate from the other graph class; every instance of this class adds its
-    /// deltaTime, so ticks come sooner when there are more instances.
+    /// Kept per instance, so each graph ticks once every updateInterval however many graphs play.
     /// </summary>
-    private static float sharedElapsedTime = 0f;
+    private float sharedElapsedTime = 0f;
     private float lastClose;
 
     private GameObject iconInstance;
@@ -78,8 +77,8 @@ public class StockDataOneYear : MonoBehaviour
         }
         else if (isTransitionPending && sharedElapsedTime >= transitionDelay)
         {
-            patternOption = lastClose >= upperLimit ? 2 : 1;
             SetNextPattern();
+            patternOption = lastClose >= upperLimit ? 2 : 1;
             isTransitionPending = false;
         }
         else

@@ -30,6 +30,7 @@ public class StockTrading : MonoBehaviour
     private List<int> holdingDurations = new List<int>();
     public int takeProfitFrequency; //利益確定頻度
     public Text moneyLossText; //所持金がなくなった時のテキスト
+    private Coroutine clearMoneyLossTextCoroutine;
 
     public bool reset;
 
@@ -85,9 +86,11 @@ public class StockTrading : MonoBehaviour
             AddEventTrigger(trigger, EventTriggerType.PointerEnter, data => OnMouseEnter(sharesOwnedImage));
             AddEventTrigger(trigger, EventTriggerType.PointerExit, data => OnMouseExit(sharesOwnedImage));
 
-            // Reads stockLabelImage, so if the StockLabel sprite fails to load this line throws
-            // once SharesOwned loads.
-            sharesOwnedImage.rectTransform.anchoredPosition = stockLabelImage.rectTransform.anchoredPosition + new Vector2(360f, 0);
+            // Placed 360 right of the label icon, when the StockLabel sprite has loaded.
+            if (stockLabelImage != null)
+            {
+                sharesOwnedImage.rectTransform.anchoredPosition = stockLabelImage.rectTransform.anchoredPosition + new Vector2(360f, 0);
+            }
         }
         else
         {
@@ -311,8 +314,6 @@ public class StockTrading : MonoBehaviour
             if (moneyLossText != null)
             {
                 moneyLossText.text = "購入するための資金が不足しています。";
-                // Each failed click starts its own coroutine, so an older timer can clear a newer
-                // message early.
                 ClearMoneyLossTextAfterDelay(10f); // 10秒後にテキストをクリア
             }
         }
@@ -376,7 +377,12 @@ public class StockTrading : MonoBehaviour
 
     void ClearMoneyLossTextAfterDelay(float delaySeconds = 10f)
     {
-        StartCoroutine(ClearMoneyLossTextCoroutine(delaySeconds));
+        // A newer message stops the older timer, so it is not cleared before its full delay.
+        if (clearMoneyLossTextCoroutine != null)
+        {
+            StopCoroutine(clearMoneyLossTextCoroutine);
+        }
+        clearMoneyLossTextCoroutine = StartCoroutine(ClearMoneyLossTextCoroutine(delaySeconds));
     }
 
     System.Collections.IEnumerator ClearMoneyLossTextCoroutine(float delaySeconds)
@@ -395,7 +401,7 @@ public class StockTrading : MonoBehaviour
         PlayerPrefs.SetInt(targetStockType, ownedShares);
 
         // 購入価格をカンマ区切りの文字列に変換して保存
-        string pricesString = string.Join(",", purchasePrices);
+        string pricesString = string.Join(",", purchasePrices.Select(price => price.ToString(System.Globalization.CultureInfo.InvariantCulture)));
         PlayerPrefs.SetString($"{targetStockType}_Prices", pricesString);
 
         string durationsString = string.Join(",", holdingDurations);
@@ -413,9 +419,8 @@ public class StockTrading : MonoBehaviour
         string pricesString = PlayerPrefs.GetString($"{targetStockType}_Prices", "");
         if (!string.IsNullOrEmpty(pricesString))
         {
-            // float.Parse uses the current culture, and string.Join wrote with it; a culture whose
-            // decimal separator is a comma would split one price into two.
-            purchasePrices = pricesString.Split(',').Select(float.Parse).ToList();
+            // Written and read in the invariant culture, so a comma is only ever the separator.
+            purchasePrices = pricesString.Split(',').Select(price => float.Parse(price, System.Globalization.CultureInfo.InvariantCulture)).ToList();
         }
         else
         {

@@ -70,7 +70,10 @@ public class ThirtyMinuteTimer : MonoBehaviour
         }
         
         // 表示を確実に00:00にする
-        timerText.text = "00:00";
+        if (timerText != null)
+        {
+            timerText.text = "00:00";
+        }
     }
 
     // 手動でタイマーを開始するメソッド

@@ -58,9 +58,9 @@ public class TimeSimulation : MonoBehaviour
         
         timeText.text = $"{year}年目, {day}日目";
 
-        // Runs every frame while day is 365 or more, so pause toggling and CalculateStar repeat
-        // unless time stops advancing.
-        if(day >= 365)
+        // Runs every frame while day is daysInYear or more, so pause toggling and CalculateStar
+        // repeat unless time stops advancing.
+        if(day >= daysInYear)
         {
             pauseManager.TogglePause();
             WaveEndImageObj.SetActive(true);

@@ -18,6 +18,8 @@ public class JobTests : GameTest
         {
             Vector3[] points = Points(stock);
             Assert.True(points.Length > 20 && points.Length % 2 == 0);
+            // One tick an updateInterval of 0.1 s, however many graphs play: at most 51 pairs in 5 s.
+            Assert.True(points.Length <= 102);
             Assert.All(points, p => Assert.InRange(p.y, 100f, 1500f));
             Assert.Equal(points[^3].y, points[^2].y);
             Assert.Equal(points.Length / 2 - 1, points[^1].x);
@@ -35,6 +37,18 @@ public class JobTests : GameTest
         Assert.Equal(0f, camera.position.x);
         Run("wait 1");
         Assert.InRange(camera.position.x, Commands.Find("StockAIcon").transform.position.x - 1000f, -100f);
+
+        // Start order is not defined: a camera whose Start runs before the graph's still follows its icon.
+        Load("Upgrade");
+        GameObject early = new GameObject("Main Camera");
+        early.AddComponent<Camera>();
+        early.AddComponent<CameraMoveRight>();
+        GameObject stock = new GameObject("StockA");
+        ContinuousStockDataGraph graph = stock.AddComponent<ContinuousStockDataGraph>();
+        graph.lineRenderer = stock.AddComponent<LineRenderer>();
+        graph.stockType = "StockA";
+        Run("wait 6");
+        Assert.True(early.transform.position.x < -100f);
     }
 
     [Fact]

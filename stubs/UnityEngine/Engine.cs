@@ -19,19 +19,12 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         internal static int activeScene = -1;
         private static readonly List<(MonoBehaviour owner, string method, double time)> invokes = new List<(MonoBehaviour owner, string method, double time)>();
-        private static readonly List<Routine> routines = new List<Routine>();
+        private static readonly List<Coroutine> routines = new List<Coroutine>();
         private static bool loading;
         private static bool inFrame;
         private static int pendingScene = -1;
         private static double time;
         private static int frameCount;
-
-        private class Routine
-        {
-            public IEnumerator steps;
-            public int resumeFrame;
-            public double resumeTime;
-        }
 
         public static IReadOnlyList<GameObject> Objects
         {
@@ -90,7 +83,7 @@ namespace UnityEngine
                     Call(invoke.owner, invoke.method);
                 }
             }
-            foreach (Routine routine in routines.ToArray())
+            foreach (Coroutine routine in routines.ToArray())
             {
                 if (frameCount >= routine.resumeFrame && time >= routine.resumeTime)
                 {
@@ -155,14 +148,20 @@ namespace UnityEngine
             invokes.Add((owner, method, time + delay));
         }
 
-        internal static void StartCoroutine(IEnumerator steps)
+        internal static Coroutine StartCoroutine(IEnumerator steps)
         {
-            Routine routine = new Routine { steps = steps };
+            Coroutine routine = new Coroutine { steps = steps };
             routines.Add(routine);
             Step(routine);
+            return routine;
         }
 
-        private static void Step(Routine routine)
+        internal static void StopCoroutine(Coroutine routine)
+        {
+            routines.Remove(routine);
+        }
+
+        private static void Step(Coroutine routine)
         {
             try
             {
@@ -195,6 +194,16 @@ namespace UnityEngine
                 Debug.LogError(e.InnerException);
             }
         }
+    }
+
+    /// <summary>
+    /// A running coroutine: its steps and when it resumes.
+    /// </summary>
+    public sealed class Coroutine
+    {
+        internal IEnumerator steps;
+        internal int resumeFrame;
+        internal double resumeTime;
     }
 
     public enum KeyCode

@@ -160,9 +160,14 @@ namespace UnityEngine
             Engine.Invoke(this, methodName, time);
         }
 
-        public void StartCoroutine(IEnumerator routine)
+        public Coroutine StartCoroutine(IEnumerator routine)
         {
-            Engine.StartCoroutine(routine);
+            return Engine.StartCoroutine(routine);
+        }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            Engine.StopCoroutine(routine);
         }
     }
 
