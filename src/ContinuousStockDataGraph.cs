@@ -36,7 +36,7 @@ public class ContinuousStockDataGraph : MonoBehaviour
     /// <summary>
     /// Kept per instance, so each graph ticks once every updateInterval however many graphs play.
     /// </summary>
-    private float sharedElapsedTime = 0f;
+    private float elapsedTime = 0f;
     private float lastClose;
 
     private GameObject iconInstance;
@@ -72,14 +72,14 @@ public class ContinuousStockDataGraph : MonoBehaviour
 
     private void Update()
     {
-        sharedElapsedTime += Time.deltaTime;
+        elapsedTime += Time.deltaTime;
 
-        if (sharedElapsedTime >= nextUpdateTime)
+        if (elapsedTime >= nextUpdateTime)
         {
             UpdateGraphData();
             // Next tick is scheduled from the current time rather than the previous target, so
             // late frames push later ticks back instead of catching up.
-            nextUpdateTime = sharedElapsedTime + updateInterval;
+            nextUpdateTime = elapsedTime + updateInterval;
         }
 
         UpdateIconPosition();
@@ -92,9 +92,9 @@ public class ContinuousStockDataGraph : MonoBehaviour
 
     private void UpdateGraphData()
     {
-        // sharedElapsedTime only grows, so after the first 0.05 s this check always passes and a
+        // elapsedTime only grows, so after the first 0.05 s this check always passes and a
         // pending transition resolves on the next tick.
-        if (isTransitionPending && sharedElapsedTime >= transitionDelay)
+        if (isTransitionPending && elapsedTime >= transitionDelay)
         {
             // The bounce direction is set after SetNextPattern, whose random pick it replaces.
             SetNextPattern();

@@ -20,7 +20,7 @@ public class StockDataOneYear : MonoBehaviour
     /// <summary>
     /// Kept per instance, so each graph ticks once every updateInterval however many graphs play.
     /// </summary>
-    private float sharedElapsedTime = 0f;
+    private float elapsedTime = 0f;
     private float lastClose;
 
     private GameObject iconInstance;
@@ -45,12 +45,12 @@ public class StockDataOneYear : MonoBehaviour
 
     private void Update()
     {
-        sharedElapsedTime += Time.deltaTime;
+        elapsedTime += Time.deltaTime;
 
-        if (sharedElapsedTime >= nextUpdateTime)
+        if (elapsedTime >= nextUpdateTime)
         {
             UpdateGraphData();
-            nextUpdateTime = sharedElapsedTime + updateInterval;
+            nextUpdateTime = elapsedTime + updateInterval;
         }
 
         UpdateIconPosition();
@@ -75,7 +75,7 @@ public class StockDataOneYear : MonoBehaviour
             Debug.Log($"Year End: Final Stock Price for {stockType} is ¥{lastClose:F2}");
             InitializeSimulation();  // 1年後にシミュレーションをリスタート
         }
-        else if (isTransitionPending && sharedElapsedTime >= transitionDelay)
+        else if (isTransitionPending && elapsedTime >= transitionDelay)
         {
             SetNextPattern();
             patternOption = lastClose >= upperLimit ? 2 : 1;
