@@ -160,8 +160,8 @@ public class ContinuousStockDataGraph : MonoBehaviour
     {
         int currentPositionCount = lineRenderer.positionCount;
         lineRenderer.positionCount = currentPositionCount + 2;
-        lineRenderer.SetPosition(currentPositionCount, new Vector3((float)(currentPositionCount / 2), open, 0));
-        lineRenderer.SetPosition(currentPositionCount + 1, new Vector3((float)(currentPositionCount / 2), close, 0));
+        lineRenderer.SetPosition(currentPositionCount, new Vector3(currentPositionCount / 2, open, 0));
+        lineRenderer.SetPosition(currentPositionCount + 1, new Vector3(currentPositionCount / 2, close, 0));
     }
 
     private void SetIconAndTextForStockType()

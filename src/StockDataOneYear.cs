@@ -132,8 +132,8 @@ public class StockDataOneYear : MonoBehaviour
         int currentPositionCount = lineRenderer.positionCount;
         lineRenderer.positionCount = currentPositionCount + 2;
         // Integer division of the point count gives the day index, so open and close share one x.
-        lineRenderer.SetPosition(currentPositionCount, new Vector3((float)(currentPositionCount / 2), open, 0));
-        lineRenderer.SetPosition(currentPositionCount + 1, new Vector3((float)(currentPositionCount / 2), close, 0));
+        lineRenderer.SetPosition(currentPositionCount, new Vector3(currentPositionCount / 2, open, 0));
+        lineRenderer.SetPosition(currentPositionCount + 1, new Vector3(currentPositionCount / 2, close, 0));
     }
 
     private void SetIconAndTextForStockType()
