@@ -53,9 +53,7 @@ public class ContinuousStockDataYear : MonoBehaviour
         float change = Random.Range(0.99f, 1.01f); // 1%の範囲でランダムに変動
         // Each day multiplies by 0.99 to 1.01 and then clamps, so the price can rest at a limit
         // for several days.
-        float newPrice = Mathf.Clamp(currentPrice * change, lowerLimit, upperLimit);
-
-        return newPrice;
+        return Mathf.Clamp(currentPrice * change, lowerLimit, upperLimit);
     }
 
     private void DrawYearlyGraph()
